@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Threading;
+using Renci.SshNet;
+
+namespace Common
+{
+    public class SSH
+    {
+        public static Writer_log Writer_log = new Writer_log();
+        public static Read_CT read_CT = new Read_CT("SSH");
+
+        //項目路徑
+        public static string TalteVikPath = read_CT.Path() + @"bin\";
+
+        private int Ret;
+        public string filelog = string.Empty;
+
+        public SSH(string Logname)
+        {
+            filelog = Logname;
+        }
+
+
+        /// <summary>上傳RunProcess.log</summary>
+        /// <param name="serverip"></param>
+        /// <param name="client_id"></param>
+        /// <param name="hostname"></param>
+        /// <param name="logname"></param>
+        public void UpRunProcesslog(string serverip, string client_id, string hostname, string logname)
+        {
+            // Drops the first seven characters of serverip, so the caller must pass a value with a
+            // seven-character prefix before the host; a shorter string throws before the try
+            // block.
+            string IP = serverip.Remove(0, 7);
+            string Winuploadfile = @"C:\Program Files\TalteVik\Desktop\bin\TalteVikLog\RunProcess.log";
+            string UpLog = @"C:\Program Files\TalteVik\Desktop\bin\TalteVikLog\" + client_id + "_" + hostname + ".log";
+            try
+            {
+                using (SftpClient sftp = new SftpClient(IP, 22, "taltevik", "<ssh-password>"))
+                {
+                    // A failed connect is only logged; the following Exists call then throws and
+                    // the outer catch handles the retry.
+                    try
+                    {
+                        sftp.Connect();
+                    }
+                    catch (Exception e)
+                    {
+                        Writer_log.Log(StringEncrypt.EncryptDES("IP:" + IP) + "連線失敗B，原因：" + e.Message, filelog);
+                    }
+                    if (!sftp.Exists(@"/home/taltevik/RunProcess"))
+                    {
+                        sftp.CreateDirectory(@"/home/taltevik/RunProcess");//建立路徑
+                    }
+                    sftp.ChangeDirectory(@"/home/taltevik/RunProcess/");
+                    // Uploads a copy named after client and host, so the live RunProcess.log is
+                    // never held open by the transfer and stays writable.
+                    File.Copy(Winuploadfile, UpLog, true);
+                    Thread.Sleep(2000);
+                    using (var file = new FileStream(UpLog, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                    {
+                        sftp.BufferSize = 4 * 1024;
+                        sftp.UploadFile(file, Path.GetFileName(UpLog));
+                    }
+                }
+                // Runs only after the using block has disposed the client and closed the stream,
+                // so the copy is no longer held by this method.
+                bool IsError = false;
+                // Retries every ten seconds with no limit, so a copy held open elsewhere blocks
+                // this thread until it is released.
+                do
+                {
+                    try
+                    {
+                        File.Delete(UpLog);
+                        IsError = false;
+                    }
+                    catch (Exception)
+                    {
+                        IsError = true;
+                        Thread.Sleep(10000);
+                    }
+                }
+                while (IsError);
+            }
+            catch (Exception e)
+            {
+                Writer_log.Log(e.Message, filelog);
+                // Ret is an instance field that is never reset, so one SSH object gets at most ten
+                // retries across all calls, not ten per upload.
+                if (Ret < 10)
+                {
+                    Ret = Ret + 1;
+                    // The recursive retry runs its own finally, so each attempt writes one more
+                    // closing line.
+                    UpRunProcesslog(serverip, client_id, hostname, logname);
+                }
+            }
+            finally
+            {
+                Writer_log.Log("拜~~~!", filelog);
+            }
+        }
+
+
+        /// <summary>上傳Json</summary>
+        /// <param name="serverip"></param>
+        /// <param name="Linuxworkingdirectory"></param>
+        /// <param name="Winuploadfile"></param>
+        public void UpJsonlog(string serverip, string Linuxworkingdirectory, string Winuploadfile)
+        {
+            // Same seven-character prefix rule as UpRunProcesslog.
+            string IP = serverip.Remove(0, 7);
+            try
+            {
+                using (SftpClient sftp = new SftpClient(IP, 22, "taltevik", "<ssh-password>"))
+                {
+                    try
+                    {
+                        sftp.Connect();
+                    }
+                    catch (Exception e) { Writer_log.Log("連線失敗A，原因：" + e.Message, filelog); }
+                    if (!sftp.Exists(Linuxworkingdirectory)) { sftp.CreateDirectory(Linuxworkingdirectory); }//建立路徑
+
+                    sftp.ChangeDirectory(Linuxworkingdirectory + "/");
+                    using (var file = new FileStream(Winuploadfile, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                    {
+                        sftp.BufferSize = 4 * 1024;
+                        sftp.UploadFile(file, Path.GetFileName(Winuploadfile));
+                    }
+
+                }
+                // Deletes the uploaded source file so it is not sent again; a file already gone
+                // ends the loop at once.
+                bool IsError = false;
+                do
+                {
+                    try
+                    {
+                        if (File.Exists(Winuploadfile)) { File.Delete(Winuploadfile); IsError = false; }
+                    }
+                    catch (Exception error)
+                    {
+                        Console.WriteLine("等待上傳中...");
+                        Writer_log.Log(StringEncrypt.EncryptDES("A:" + error.Message), "UpLoad");
+                        IsError = true;
+                        Thread.Sleep(10000);
+                    }
+
+                }
+                while (IsError);
+            }
+            catch (Exception e) { Console.WriteLine(StringEncrypt.EncryptDES(e.Message)); Writer_log.Log(StringEncrypt.EncryptDES("B:" + e.Message), "UpLoad"); }
+        }
+    }
+}
