@@ -997,8 +997,8 @@ namespace Common
                 using (var fs = new System.IO.FileStream(filepath, System.IO.FileMode.Open,
                    System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                 {
-                    var _Encoding = new EType();
-                    Encoding Code = _Encoding.GetEncodingType(filepath);
+                    var _Encoding = new EncodingType();
+                    Encoding Code = _Encoding.GetType(filepath);
 
                     when = new System.IO.StreamReader(fs, Code).ReadToEnd();
 

@@ -2,7 +2,7 @@ using Microsoft.Win32;
 using System;
 using System.Web.Script.Serialization;
 using System.ServiceProcess;
-using Apply;
+using static Common.Apply;
 using System.Text;
 using System.IO;
 

@@ -56,10 +56,10 @@ namespace Common
                 if (Whethertolock(tTemp, "Log"))
                 {
                     // 確認檔案編碼類型
-                    EType TransFile = new EType();
+                    EncodingType TransFile = new EncodingType();
                     // Appends in the encoding the file already has, so mixed encodings are
                     // avoided.
-                    Encoding sEncoding = TransFile.GetEncodingType(tTemp);
+                    Encoding sEncoding = TransFile.GetType(tTemp);
 
                     using (StreamWriter sw = new StreamWriter(tTemp, true, sEncoding))
                     {
