@@ -40,12 +40,15 @@ namespace Common
                 // Two seconds keeps the online probe quick when the server is down.
                 req.Timeout = 2000;
                 req.Method = "GET";
-                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();//會 request 一個
-                Stream respStream = resp.GetResponseStream();
-                Encoding ec = Encoding.GetEncoding("utf-8");
-                // bool.Parse accepts only "true" or "false", ignoring case and surrounding
-                // whitespace; any other body throws, and the catch leaves status false.
-                status = bool.Parse((new StreamReader(respStream, ec)).ReadToEnd());//解析回應的值是 true 或 false
+                // The response is closed so that its connection goes back to the pool.
+                using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())//會 request 一個
+                {
+                    Stream respStream = resp.GetResponseStream();
+                    Encoding ec = Encoding.GetEncoding("utf-8");
+                    // bool.Parse accepts only "true" or "false", ignoring case and surrounding
+                    // whitespace; any other body throws, and the catch leaves status false.
+                    status = bool.Parse((new StreamReader(respStream, ec)).ReadToEnd());//解析回應的值是 true 或 false
+                }
             }
             catch (Exception) { }
             // false covers no answer, an HTTP error, a timeout and a body that is not a boolean
@@ -132,10 +135,12 @@ namespace Common
                 req.ServicePoint.ConnectionLimit = 65500;
                 req.AllowWriteStreamBuffering = true;
                 req.Proxy = null;
-                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();//會 request 一個
-                Stream respStream = resp.GetResponseStream();
-                Encoding ec = Encoding.GetEncoding("utf-8");
-                return_ = new StreamReader(respStream, ec).ReadToEnd();
+                using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())//會 request 一個
+                {
+                    Stream respStream = resp.GetResponseStream();
+                    Encoding ec = Encoding.GetEncoding("utf-8");
+                    return_ = new StreamReader(respStream, ec).ReadToEnd();
+                }
                 Apply Apply_Link = new Apply(null);
                 string error = Apply_Link.LinkError(return_);
                 // LinkError maps a server-side error reply to "NG", so callers only test for that
@@ -220,10 +225,12 @@ namespace Common
                 req.Method = "GET";
                 req.ContentType = "application/json";
                 req.Headers.Set("Pragma", "no-cache");
-                var resp = (HttpWebResponse)req.GetResponse();//會 request 一個
-                var respStream = resp.GetResponseStream();
-                var ec = Encoding.GetEncoding("utf-8");
-                dicresult = (new StreamReader(respStream, ec)).ReadToEnd();
+                using (var resp = (HttpWebResponse)req.GetResponse())//會 request 一個
+                {
+                    var respStream = resp.GetResponseStream();
+                    var ec = Encoding.GetEncoding("utf-8");
+                    dicresult = (new StreamReader(respStream, ec)).ReadToEnd();
+                }
             }
             catch (Exception ex)
             {
