@@ -62,15 +62,11 @@ namespace Common {
             Boolean b = true;
             foreach (String productReleaseID in ProductReleaseIds)
             {
-                foreach (String officeFlag in OfficeVersion)
+                if (Array.IndexOf(OfficeVersion, productReleaseID) < 0)
                 {
-                    if (productReleaseID != officeFlag)
-                    {
-                        b = false;
-                        break;
-                    }
+                    b = false;
+                    break;
                 }
-                if (!b) break;
             }
             return b;
         }
