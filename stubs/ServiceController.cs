@@ -1,6 +1,7 @@
 // Stand-in for the Windows service control manager under Mono, whose
 // ServiceController.GetServices() is not implemented: the services are the subkeys of
-// HKLM\SYSTEM\CurrentControlSet\Services in the registry, where Windows keeps them.
+// HKLM\SYSTEM\CurrentControlSet\Services in the registry, where Windows keeps them. Mono's
+// registry keeps key names in lower case, so the names listed here are lower case.
 using System.Linq;
 using Microsoft.Win32;
 
