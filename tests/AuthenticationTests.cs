@@ -23,10 +23,21 @@ namespace Tests
         [Fact]
         public void Form1_ShowsTheClientIdAndItsButtonRegistersThisComputer()
         {
-            File.WriteAllText(clients, "OTHER\n");
+            // clients.txt 是資料夾時伺服器無法登記，回應不是 OK
+            File.Delete(clients);
+            Directory.CreateDirectory(clients);
             var form = new Authentication.Form1();
             form.Show();
-            Assert.Contains(Hosts.ClientId, form.Controls.OfType<Label>().Single().Text);
+            Label label = form.Controls.OfType<Label>().Single();
+            Assert.Contains(Hosts.ClientId, label.Text);
+            string before = label.Text;
+            form.Controls.OfType<Button>().Single().PerformClick();
+            Assert.False(form.IsDisposed);
+            Assert.NotEqual(before, label.Text);
+            Assert.Contains(Hosts.ClientId, label.Text);
+
+            Directory.Delete(clients);
+            File.WriteAllText(clients, "OTHER\n");
             form.Controls.OfType<Button>().Single().PerformClick();
             Assert.True(form.IsDisposed);
             Assert.Contains(Hosts.ClientId + "\n", File.ReadAllText(clients));

@@ -72,9 +72,9 @@ namespace Common
         }
 
         /// <summary>
-        /// 記錄在哪個步驟出錯後結束程式
+        /// 記錄在哪個步驟出錯後結束程式（第二、四、五個參數此處未使用）
         /// </summary>
-        public void Exit(String message, Boolean upload, String step, String client_id, String ip)
+        public void Exit(String message, Boolean option, String step, String extra1, String extra2)
         {
             Log(step + "：" + message, taltevik == null ? "no_name" : taltevik.Filelog);
             Environment.Exit(0);
