@@ -49,7 +49,12 @@ namespace Tests
         /// <summary>在另一個 mono 行程執行程式，回傳結束代碼（逾時則為 -1）</summary>
         public static int Run(string exe, string arguments, int seconds)
         {
-            var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false };
+            return Start("mono", "\"" + exe + "\" " + arguments, seconds);
+        }
+
+        private static int Start(string program, string arguments, int seconds)
+        {
+            var info = new ProcessStartInfo(program, arguments) { UseShellExecute = false };
             using (Process process = Process.Start(info))
             {
                 if (!process.WaitForExit(seconds * 1000))
@@ -67,12 +72,7 @@ namespace Tests
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             string cs = exe + ".cs";
             File.WriteAllText(cs, source);
-            var info = new ProcessStartInfo("mcs", "-out:\"" + exe + "\" -r:\"" + Path.Combine(dir, "Common.dll") + "\" \"" + cs + "\"") { UseShellExecute = false };
-            using (Process process = Process.Start(info))
-            {
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-            }
+            Assert.Equal(0, Start("mcs", "-out:\"" + exe + "\" -r:\"" + Path.Combine(dir, "Common.dll") + "\" \"" + cs + "\"", 120));
         }
     }
 

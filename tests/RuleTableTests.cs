@@ -17,28 +17,28 @@ namespace Tests
         [Fact]
         public void User_IsTrueInsideEachTablesRangeOnly()
         {
-            Assert.Equal(new[] { false, true, true, false }, Scope("x_gpo_default_ie11", 148, 149, 154, 155));
-            Assert.Equal(new[] { false, true, true, false }, Scope("x_gpo_default_ie8", 110, 111, 115, 116));
+            Assert.Equal(new[] { false, true, true, false }, Scope(scope.User, "x_gpo_default_ie11", 148, 149, 154, 155));
+            Assert.Equal(new[] { false, true, true, false }, Scope(scope.User, "x_gpo_default_ie8", 110, 111, 115, 116));
             Assert.Equal(new[] { false, true, true, false, false, true, true, false },
-                Scope("x_gpo_default_server2016", 186, 187, 189, 190, 294, 295, 299, 300));
-            Assert.Equal(new[] { false, true, true, false }, Scope("x_gpo_default_windows10", 300, 301, 312, 313));
-            Assert.Equal(new[] { false, true, true, false }, Scope("x_gpo_default_windows8", 288, 289, 301, 302));
-            Assert.Equal(new[] { false, true, true, false }, Scope("x_gpo_default_windows7", 226, 227, 234, 235));
-            Assert.Equal(new[] { false, true, true, false }, Scope("x_gpo_default_word2016", 14, 15, 44, 45));
-            Assert.Equal(new[] { false, true, true, false }, Scope("x_gpo_default_excel2016", 14, 15, 56, 57));
-            Assert.Equal(new[] { false, false }, Scope("x_gpo_default_chrome", 150, 301));
+                Scope(scope.User, "x_gpo_default_server2016", 186, 187, 189, 190, 294, 295, 299, 300));
+            Assert.Equal(new[] { false, true, true, false }, Scope(scope.User, "x_gpo_default_windows10", 300, 301, 312, 313));
+            Assert.Equal(new[] { false, true, true, false }, Scope(scope.User, "x_gpo_default_windows8", 288, 289, 301, 302));
+            Assert.Equal(new[] { false, true, true, false }, Scope(scope.User, "x_gpo_default_windows7", 226, 227, 234, 235));
+            Assert.Equal(new[] { false, true, true, false }, Scope(scope.User, "x_gpo_default_word2016", 14, 15, 44, 45));
+            Assert.Equal(new[] { false, true, true, false }, Scope(scope.User, "x_gpo_default_excel2016", 14, 15, 56, 57));
+            Assert.Equal(new[] { false, false }, Scope(scope.User, "x_gpo_default_chrome", 150, 301));
         }
 
-        private bool[] Scope(string table, params int[] items)
+        private static bool[] Scope(Func<string, int, bool> rule, string table, params int[] items)
         {
-            return Array.ConvertAll(items, i => scope.User(table, i));
+            return Array.ConvertAll(items, i => rule(table, i));
         }
 
         [Fact]
         public void GCBDelFor105_DropsWindows7And8ItemsOnly()
         {
-            Assert.Equal(new[] { false, true, true, false }, Array.ConvertAll(new[] { 240, 241, 246, 247 }, i => scope.GCBDelFor105("x_gpo_default_windows7", i)));
-            Assert.Equal(new[] { false, true, true, false }, Array.ConvertAll(new[] { 334, 335, 340, 341 }, i => scope.GCBDelFor105("x_gpo_default_windows8", i)));
+            Assert.Equal(new[] { false, true, true, false }, Scope(scope.GCBDelFor105, "x_gpo_default_windows7", 240, 241, 246, 247));
+            Assert.Equal(new[] { false, true, true, false }, Scope(scope.GCBDelFor105, "x_gpo_default_windows8", 334, 335, 340, 341));
             Assert.False(scope.GCBDelFor105("x_gpo_default_windows10", 241));
         }
 

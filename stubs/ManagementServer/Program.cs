@@ -48,7 +48,6 @@ static class ManagementServer
     static void Answer(HttpListenerContext context)
     {
         HttpListenerRequest request = context.Request;
-        context.Response.KeepAlive = false;
         string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
         File.AppendAllText(Path.Combine(data, "requests.log"),
             request.HttpMethod + " " + request.Url + (body.Length > 0 ? " " + body : "") + "\n");
