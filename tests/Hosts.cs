@@ -52,7 +52,7 @@ namespace Tests
             return Start("mono", "\"" + exe + "\" " + arguments, seconds);
         }
 
-        private static int Start(string program, string arguments, int seconds)
+        public static int Start(string program, string arguments, int seconds)
         {
             var info = new ProcessStartInfo(program, arguments) { UseShellExecute = false };
             using (Process process = Process.Start(info))

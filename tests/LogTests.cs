@@ -39,6 +39,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Log_GivesUpWhenRunProcessLogCannotBeOpened()
+        {
+            // 執行中的 mono 程式檔無法以讀寫開啟，就像被別的行程鎖住的 RunProcess.log
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LockedLogTest.exe");
+            Hosts.Compile("class P { static void Main() { new Common.Writer_log().Log(\"locked\", \"LockTest\"); } }", exe);
+            writer.Log("before", "LogTest");
+            string log = File.ReadAllText(Hosts.RunLog);
+            File.Delete(Hosts.RunLog);
+            Assert.Equal(0, Hosts.Start("ln", "-s " + System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName + " " + Hosts.RunLog, 10));
+            try
+            {
+                Assert.Equal(0, Hosts.Run(exe, "", 120));
+            }
+            finally
+            {
+                File.Delete(Hosts.RunLog);
+                File.WriteAllText(Hosts.RunLog, log);
+            }
+        }
+
+        [Fact]
         public void FileLength_RotatesRunProcessLogAbove50000KB()
         {
             string rotated = writer.path + "RunProcess - " + today + ".log";

@@ -98,9 +98,8 @@ namespace Common
             do
             {
                 IntPtr vHandle = _lopen(What, OF_READWRITE | OF_SHARE_DENY_NONE); //判斷RunProcess.log是否是可正常開啟。
-                // Log calls this same method, so each failed attempt can recurse; with the file
-                // still locked the nested calls keep waiting in turn.
-                if (vHandle == HFILE_ERROR) { Judge = false; Count++; Log("等待解鎖。", FileName); Thread.Sleep(10000); }
+                // 鎖住的是 RunProcess.log 本身時不能再寫 Log（Log 會再呼叫這裡），只顯示在主控台
+                if (vHandle == HFILE_ERROR) { Judge = false; Count++; if (What == path + "RunProcess.log") { Console.WriteLine("等待解鎖。"); } else { Log("等待解鎖。", FileName); } Thread.Sleep(10000); }
                 else { Judge = true; }
                 CloseHandle(vHandle);  // 關閉 RunProcess.log Handle
             }
