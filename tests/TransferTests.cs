@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using Common;
 using Xunit;
 
@@ -75,6 +76,26 @@ namespace Tests
             new Zip("zip").Runzip(dir + "/", "a -y ", Path.Combine(dir, "b.7z") + " " + Path.Combine(dir, "a.txt"), "壓縮");
             Assert.False(File.Exists(Path.Combine(dir, "b.7z")));
             Assert.Contains("【zip】 找不到檔案", Hosts.Log());
+
+            new Zip("zip").Runzip(Hosts.Install, "x -y ", Path.Combine(dir, "missing.7z"), "解壓");
+            Assert.Contains("【zip】 無法解壓", Hosts.Log());
+            Assert.DoesNotContain("解壓完畢", Hosts.Log());
+        }
+
+        [Fact]
+        public void Runzip_ReturnsWhenSevenZipPrintsMoreThanAPipeHolds()
+        {
+            // 500 個檔案的詳細清單約 85 KB
+            Directory.CreateDirectory(Path.Combine(dir, "many"));
+            for (int i = 0; i < 500; i++)
+            {
+                File.WriteAllText(Path.Combine(dir, "many", "file" + i + ".txt"), "x");
+            }
+            string archive = Path.Combine(dir, "many.7z");
+            new Zip("zip").Runzip(Hosts.Install, "a -y ", archive + " " + Path.Combine(dir, "many"), "壓縮");
+            Task list = Task.Run(() => new Zip("zip").Runzip(Hosts.Install, "l -slt ", archive, "列出"));
+            Assert.True(list.Wait(60000));
+            Assert.Contains("【zip】 列出完畢", Hosts.Log());
         }
     }
 }

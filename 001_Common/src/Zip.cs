@@ -30,12 +30,13 @@ namespace Common
                     cmd.StartInfo.Arguments = parameter + tmppath;
                     cmd.StartInfo.UseShellExecute = false;         // 是否使用外殼程式執行此程式。
                     cmd.StartInfo.RedirectStandardInput = true;    // 接受來之應用程式的輸入。
-                    // Redirected output is never read, so a run that prints a lot can fill the
-                    // pipe and stall the archiver, which keeps this loop waiting.
+                    // 輸出在背景讀掉，輸出很多時管線才不會塞滿而卡住 7za
                     cmd.StartInfo.RedirectStandardOutput = true;   // 由應用程式寫入的文字是否write 到 Process.StandardOutput 資料流中。
                     cmd.StartInfo.RedirectStandardError = true;    // 是否寫入 Process.StandardError 資料流 存放應用程式的錯誤訊息。
                     cmd.StartInfo.CreateNoWindow = true;           // 不開啟新視窗
                     cmd.Start();
+                    cmd.BeginOutputReadLine();
+                    cmd.BeginErrorReadLine();
                     // Writes a progress line about every second until the process exits, with no
                     // time limit.
                     do
@@ -47,17 +48,16 @@ namespace Common
                             else { Writer_log.Log("沒在" + comment, filelog); }
                         }
                     } while (!cmd.WaitForExit(1000));
-
+                    // 結束代碼不是 0 表示 7za 失敗
+                    if (cmd.ExitCode == 0) { Writer_log.Log(comment + "完畢", filelog); }
+                    else { Writer_log.Log("無法" + comment + ",7za 結束代碼 " + cmd.ExitCode, filelog); }
                 }
                 catch (Exception ex) { Writer_log.Log("無法" + comment + "," + ex.Message, filelog); }
                 finally
                 {
-                    // Logs "done" even after a failure to start, as long as the Process object was
-                    // created.
                     if (cmd != null)
                     {
                         cmd.Close();
-                        Writer_log.Log(comment + "完畢", filelog);
                     }
                 }
             }
