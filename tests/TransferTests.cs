@@ -52,6 +52,22 @@ namespace Tests
             new SSH("ssh").UpJsonlog(Hosts.Ip, folder, Path.Combine(dir, "up.json"));
             Assert.Equal("{\"a\":1}", File.ReadAllText(folder + "/up.json"));
             Assert.False(File.Exists(Path.Combine(dir, "up.json")));
+
+            // 記下的主機金鑰不同時不連線，檔案留在本機
+            string knownHosts = Hosts.Install + "bin/known_hosts";
+            Assert.StartsWith("127.0.0.1 ssh-", File.ReadAllText(knownHosts));
+            File.WriteAllText(knownHosts, "127.0.0.1 ssh-rsa AAAAB3NzaC1yc2EAAAADAQABAAAAgQC7\n");
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "up.json"), "{\"a\":2}");
+                new SSH("ssh").UpJsonlog(Hosts.Ip, folder, Path.Combine(dir, "up.json"));
+                Assert.Equal("{\"a\":1}", File.ReadAllText(folder + "/up.json"));
+                Assert.True(File.Exists(Path.Combine(dir, "up.json")));
+            }
+            finally
+            {
+                File.Delete(knownHosts);
+            }
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using Renci.SshNet;
+using Renci.SshNet.Common;
 
 namespace Common
 {
@@ -39,6 +40,7 @@ namespace Common
             {
                 using (SftpClient sftp = new SftpClient(IP, 22, "taltevik", "<ssh-password>"))
                 {
+                    sftp.HostKeyReceived += (sender, e) => e.CanTrust = KnownHost(IP, e);
                     // A failed connect is only logged; the following Exists call then throws and
                     // the outer catch handles the retry.
                     try
@@ -64,6 +66,7 @@ namespace Common
                         sftp.UploadFile(file, Path.GetFileName(UpLog));
                     }
                 }
+                Ret = 0;
                 // Runs only after the using block has disposed the client and closed the stream,
                 // so the copy is no longer held by this method.
                 bool IsError = false;
@@ -87,8 +90,7 @@ namespace Common
             catch (Exception e)
             {
                 Writer_log.Log(e.Message, filelog);
-                // Ret is an instance field that is never reset, so one SSH object gets at most ten
-                // retries across all calls, not ten per upload.
+                // Ret 在上傳成功後歸零，所以每次上傳最多重試十次
                 if (Ret < 10)
                 {
                     Ret = Ret + 1;
@@ -116,6 +118,7 @@ namespace Common
             {
                 using (SftpClient sftp = new SftpClient(IP, 22, "taltevik", "<ssh-password>"))
                 {
+                    sftp.HostKeyReceived += (sender, e) => e.CanTrust = KnownHost(IP, e);
                     try
                     {
                         sftp.Connect();
@@ -138,7 +141,8 @@ namespace Common
                 {
                     try
                     {
-                        if (File.Exists(Winuploadfile)) { File.Delete(Winuploadfile); IsError = false; }
+                        if (File.Exists(Winuploadfile)) { File.Delete(Winuploadfile); }
+                        IsError = false;
                     }
                     catch (Exception error)
                     {
@@ -152,6 +156,16 @@ namespace Common
                 while (IsError);
             }
             catch (Exception e) { Console.WriteLine(StringEncrypt.EncryptDES(e.Message)); Writer_log.Log(StringEncrypt.EncryptDES("B:" + e.Message), "UpLoad"); }
+        }
+
+        /// <summary>主機金鑰：第一次連線時記進 known_hosts，之後只信任同一把金鑰</summary>
+        private static bool KnownHost(string IP, HostKeyEventArgs e)
+        {
+            string known = TalteVikPath + "known_hosts";
+            string line = IP + " " + e.HostKeyName + " " + Convert.ToBase64String(e.HostKey);
+            string saved = File.Exists(known) ? Array.Find(File.ReadAllLines(known), l => l.StartsWith(IP + " ")) : null;
+            if (saved == null) { File.AppendAllText(known, line + Environment.NewLine); }
+            return saved == null || saved == line;
         }
     }
 }
