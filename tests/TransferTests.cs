@@ -18,6 +18,7 @@ namespace Tests
             Assert.Equal("tool", File.ReadAllText(Path.Combine(dir, "tool.exe")));
             Assert.Equal(dir + "\\tool.exe", path);
             Assert.Contains("GET " + Hosts.Ip + ":9000/gcbexe/tool.exe", Hosts.Requests());
+            Assert.Equal("NG", new FileDownload("dl").Download(Hosts.Ip, "none", "工具"));
         }
 
         [Fact]

@@ -31,6 +31,7 @@ namespace Common
             catch (Exception e)
             {
                 Log("無法下載 " + URL + " 原因 " + "伺服器異常，找不到位置；" + StringEncrypt.EncryptDES(e.Message), Logname);
+                return "NG";
             }
             finally
             {
@@ -79,24 +80,25 @@ namespace Common
             Log("ftp://" + ip + "/" + name + ".exe", Logname);
             try
             {
-                WebClient request = new WebClient();
+                using (WebClient request = new WebClient())
+                {
+                    //如果需要驗證的話，就輸入登入帳密，若ftp不需要登入可以註解掉。
+                    request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
 
-                //如果需要驗證的話，就輸入登入帳密，若ftp不需要登入可以註解掉。
-                request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+                    //連線到ftp下載檔案
+                    byte[] buffer = request.DownloadData("ftp://" + ip + "/chromegpo/" + name + ".exe");
 
-                //連線到ftp下載檔案
-                byte[] buffer = request.DownloadData("ftp://" + ip + "/chromegpo/" + name + ".exe");
+                    Log("ftp://" + ip + "/" + name + ".exe", Logname);
 
-                Log("ftp://" + ip + "/" + name + ".exe", Logname);
-
-                //使用DownloadData存到記憶體後，用FileStream存取檔案
-                FileStream fileStream = System.IO.File.Create(Currentpath + "\\" + name + ".exe");
-
-                fileStream.Write(buffer, 0, buffer.Length);
-                fileStream.Close();
-                Log("下載完成", Logname);
-                //執行下載的檔案
-                RP(Currentpath, name);
+                    //使用DownloadData存到記憶體後，用FileStream存取檔案
+                    using (FileStream fileStream = System.IO.File.Create(Currentpath + "\\" + name + ".exe"))
+                    {
+                        fileStream.Write(buffer, 0, buffer.Length);
+                    }
+                    Log("下載完成", Logname);
+                    //執行下載的檔案
+                    RP(Currentpath, name);
+                }
             }
             catch (Exception ex)
             {
