@@ -145,7 +145,7 @@ namespace Tests
         [Fact]
         public void GCBJsonSService_WritesStartOfListedServicesOnly()
         {
-            foreach (string name in new[] { "BITS", "W32Time", "TestOtherSvc" })
+            foreach (string name in new[] { "BITS", "W32Time", "TestOtherSvc", "ALG" })
             {
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Services + @"\" + name))
                 {
@@ -156,17 +156,19 @@ namespace Tests
             File.WriteAllText(json, "[" +
                 "{\"Reg\":\"SYSTEM\\\\CurrentControlSet\\\\Services\",\"Value\":\"BITS\",\"Reg_type\":\"4\",\"Original\":\"4\"}," +
                 "{\"Reg\":\"SYSTEM\\\\CurrentControlSet\\\\Services\",\"Value\":\"W32Time\",\"Reg_type\":\"0\",\"Original\":\"4\"}," +
-                "{\"Reg\":\"SYSTEM\\\\CurrentControlSet\\\\Services\",\"Value\":\"TestOtherSvc\",\"Reg_type\":\"4\",\"Original\":\"4\"}]");
+                "{\"Reg\":\"SYSTEM\\\\CurrentControlSet\\\\Services\",\"Value\":\"TestOtherSvc\",\"Reg_type\":\"4\",\"Original\":\"4\"}," +
+                "{\"Reg\":\"SYSTEM\\\\CurrentControlSet\\\\Services\",\"Value\":\"ALG\",\"Reg_type\":\"4\",\"Original\":\"-1\"}]");
             try
             {
                 winos.GCBJsonSService(json);
                 Assert.Equal(4, Start("BITS"));
                 Assert.Equal(2, Start("W32Time"));
                 Assert.Equal(2, Start("TestOtherSvc"));
+                Assert.Null(Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Services + @"\ALG", "Start", null));
             }
             finally
             {
-                foreach (string name in new[] { "BITS", "W32Time", "TestOtherSvc" })
+                foreach (string name in new[] { "BITS", "W32Time", "TestOtherSvc", "ALG" })
                 {
                     Registry.LocalMachine.DeleteSubKeyTree(Services + @"\" + name);
                 }

@@ -931,7 +931,7 @@ namespace Common
             // IS 控制台
             //HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall
 
-            return Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\TalteVik_Desktop_is1", "InstallLocation", "-1").ToString();
+            return (Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\TalteVik_Desktop_is1", "InstallLocation", "-1") ?? "-1").ToString();
 
         }
         #endregion

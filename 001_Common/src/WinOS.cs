@@ -58,7 +58,7 @@ namespace Common {
         public static Boolean IsOffice2016()
         {
             String[] OfficeVersion = new String[] { "HomeStudentRetail", "HomeBusinessRetail", "ProfessionalRetail", "ProPlusRetail" };
-            String[] ProductReleaseIds = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Office\ClickToRun\Configuration", "ProductReleaseIds", "-1").ToString().Split(',');
+            String[] ProductReleaseIds = (Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Office\ClickToRun\Configuration", "ProductReleaseIds", "-1") ?? "-1").ToString().Split(',');
             Boolean b = true;
             foreach (String productReleaseID in ProductReleaseIds)
             {
@@ -658,9 +658,10 @@ namespace Common {
             {
                 if (winos.ChechService(data.Value))
                 {
+                    RegistryKey key = null;
                     try
                     {
-                        RegistryKey key = hklm.OpenSubKey(data.Reg + @"\" + data.Value, true);
+                        key = hklm.OpenSubKey(data.Reg + @"\" + data.Value, true);
                         RegistryValueKind _type = RegistryValueKind.DWord;
                         if (key != null && data.Reg_type != "0")
                         {
@@ -682,7 +683,7 @@ namespace Common {
                             }
                             if (data.Original == "-1")
                             {
-                                hklm.DeleteValue(data.Reg + @"\" + data.Value);
+                                key.DeleteValue("Start");
                             }
                             else
                             {
@@ -693,6 +694,10 @@ namespace Common {
                     }
                     catch (Exception)
                     {
+                    }
+                    finally
+                    {
+                        if (key != null) { key.Close(); }
                     }
                 }
             }
