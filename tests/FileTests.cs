@@ -25,6 +25,8 @@ namespace Tests
             Assert.Same(Encoding.UTF8, TypeOf());
             Assert.Same(Encoding.BigEndianUnicode, TypeOf(0xFE, 0xFF, 0x00, 0x41));
             Assert.Same(Encoding.Unicode, TypeOf(0xFF, 0xFE, 0x41, 0x00));
+            Assert.Same(Encoding.Unicode, TypeOf(0xFF, 0xFE, 0x62, 0x00));
+            Assert.Same(Encoding.BigEndianUnicode, TypeOf(0xFE, 0xFF, 0x4E, 0x2D));
             Assert.Same(Encoding.Default, TypeOf(0x41, 0xE9, 0x41));
             Assert.Throws<Exception>(() => TypeOf(0x41, 0xE4, 0xB8));
         }
