@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Web;
 
 namespace Common
 {
@@ -62,9 +63,8 @@ namespace Common
         public void APIGG(String Ip, String Client_id, String TableField, String Action, String Data, string filelog = "no_name")
         {
             string url = string.Empty;
-            // Values are concatenated without URL encoding, so an '&', '=' or '#' inside Data or
-            // another field would split or cut off the query.
-            url = Ip + "/api/pcsetfail?client_id=" + Client_id + "&TableField=" + TableField + "&Action=" + Action + "&Data=" + Data;
+            // 值先做 URL 編碼，'&'、'=' 或 '#' 才不會切斷查詢字串
+            url = Ip + "/api/pcsetfail?client_id=" + HttpUtility.UrlEncode(Client_id) + "&TableField=" + HttpUtility.UrlEncode(TableField) + "&Action=" + HttpUtility.UrlEncode(Action) + "&Data=" + HttpUtility.UrlEncode(Data);
             // The URL is encrypted before logging because it carries the client id and the failed
             // setting.
             Log(StringEncrypt.EncryptDES(url), filelog);

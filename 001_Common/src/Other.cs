@@ -15,8 +15,9 @@ namespace Common
             }
             catch (IOException e)
             {
-                Marshal.GetHRForException(e);
-                return true;
+                // 32 = ERROR_SHARING_VIOLATION，33 = ERROR_LOCK_VIOLATION；找不到檔案等其他錯誤不算鎖住
+                int errorCode = Marshal.GetHRForException(e) & 0xFFFF;
+                return errorCode == 32 || errorCode == 33;
             }
             catch (Exception ex)
             {

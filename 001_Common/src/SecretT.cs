@@ -150,6 +150,12 @@ namespace Common
             {
                 Writer_log.Log("異常錯誤A！" + EncryptDES(ex.Message), "GOGO_GPO");
             }
+            finally
+            {
+                // 出錯時也關閉檔案，檔案才不會一直被鎖住
+                if (fs1 != null) { fs1.Close(); }
+                if (fs2 != null) { fs2.Close(); }
+            }
         }
         /// <summary>
         /// PGP解密
@@ -488,7 +494,7 @@ namespace Common
                     Mss = true;
                     break;
                 case "ScreenSaverGracePeriod":
-                    Key = "";
+                    Key = @"MACHINE\Software\Microsoft\Windows NT\CurrentVersion\Winlogon\ScreenSaverGracePeriod";
                     Valus = "ScreenSaverGracePeriod";
                     Date = "1,\"5\"";
                     Type = "1";
@@ -949,6 +955,7 @@ namespace Common
             // 是否為 64機叔
             if (Environment.Is64BitOperatingSystem == false)
             {
+                if (query != null) { query.Close(); }
                 query = localKey.OpenSubKey(@"SOFTWARE\Microsoft\TalteVikUuid");
                 Writer_log.Log("此電腦為 32 位元", filelog);
             }
@@ -971,6 +978,7 @@ namespace Common
             }
             finally
             {
+                if (query != null) { query.Close(); }
                 if (localKey != null)
                 {
                     localKey.Dispose();
