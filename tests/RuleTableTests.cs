@@ -145,7 +145,8 @@ namespace Tests
         [Fact]
         public void GCBJsonSService_WritesStartOfListedServicesOnly()
         {
-            foreach (string name in new[] { "BITS", "W32Time", "TestOtherSvc", "ALG" })
+            string[] names = { "BITS", "W32Time", "TestOtherSvc", "ALG" };
+            foreach (string name in names)
             {
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Services + @"\" + name))
                 {
@@ -168,7 +169,7 @@ namespace Tests
             }
             finally
             {
-                foreach (string name in new[] { "BITS", "W32Time", "TestOtherSvc", "ALG" })
+                foreach (string name in names)
                 {
                     Registry.LocalMachine.DeleteSubKeyTree(Services + @"\" + name);
                 }

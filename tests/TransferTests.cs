@@ -100,7 +100,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Runzip_ReturnsWhenSevenZipPrintsMoreThanAPipeHolds()
+        public async Task Runzip_ReturnsWhenSevenZipPrintsMoreThanAPipeHolds()
         {
             // 500 個檔案的詳細清單約 85 KB
             Directory.CreateDirectory(Path.Combine(dir, "many"));
@@ -111,7 +111,7 @@ namespace Tests
             string archive = Path.Combine(dir, "many.7z");
             new Zip("zip").Runzip(Hosts.Install, "a -y ", archive + " " + Path.Combine(dir, "many"), "壓縮");
             Task list = Task.Run(() => new Zip("zip").Runzip(Hosts.Install, "l -slt ", archive, "列出"));
-            Assert.True(list.Wait(60000));
+            Assert.Same(list, await Task.WhenAny(list, Task.Delay(60000)));
             Assert.Contains("【zip】 列出完畢", Hosts.Log());
         }
     }
