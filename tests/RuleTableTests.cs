@@ -92,17 +92,17 @@ namespace Tests
         public void GetMss_MapsTheNamedSettingAndClearsAnUnknownOne()
         {
             var mss = new MSS();
-            string key = @"MACHINE\System\CurrentControlSet\Services\Tcpip6\Parameters", valus = "TcpMaxDataRetransmissions", date = "", type = "";
-            Assert.True(mss.GetMss("", false, ref key, ref valus, ref date, ref type));
+            string key = @"MACHINE\System\CurrentControlSet\Services\Tcpip6\Parameters", value = "TcpMaxDataRetransmissions", data = "", type = "";
+            Assert.True(mss.GetMss("", false, ref key, ref value, ref data, ref type));
             Assert.Equal(@"MACHINE\System\CurrentControlSet\Services\Tcpip6\Parameters\TcpMaxDataRetransmissions", key);
-            Assert.Equal("4,3", date);
+            Assert.Equal("4,3", data);
             key = "Tcpip";
-            valus = "DisableIPSourceRouting";
-            Assert.True(mss.GetMss("", false, ref key, ref valus, ref date, ref type));
+            value = "DisableIPSourceRouting";
+            Assert.True(mss.GetMss("", false, ref key, ref value, ref data, ref type));
             Assert.Equal(@"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\DisableIPSourceRouting", key);
-            valus = "Unknown";
-            Assert.False(mss.GetMss("", false, ref key, ref valus, ref date, ref type));
-            Assert.Equal(new[] { "", "", "", "" }, new[] { key, valus, date, type });
+            value = "Unknown";
+            Assert.False(mss.GetMss("", false, ref key, ref value, ref data, ref type));
+            Assert.Equal(new[] { "", "", "", "" }, new[] { key, value, data, type });
             Assert.Equal(18, mss.MSSCount("Server2016"));
         }
 
@@ -110,15 +110,15 @@ namespace Tests
         public void GetMss2And2016_DifferWhereTheBaselinesDo()
         {
             var mss = new MSS();
-            Assert.True(mss.GetMss2("14", out bool ok, out string key, out string valus, out string date, out string type));
-            Assert.Equal("1,\"5\"", date);
-            Assert.True(mss.GetMss2016("14", out ok, out key, out valus, out date, out type));
-            Assert.Equal("1,\"0\"", date);
-            mss.GetMss2("18", out ok, out key, out valus, out date, out type);
-            Assert.Equal("DisableSavePassword", valus);
-            mss.GetMss2016("18", out ok, out key, out valus, out date, out type);
+            Assert.True(mss.GetMss2("14", out bool ok, out string key, out string value, out string data, out string type));
+            Assert.Equal("1,\"5\"", data);
+            Assert.True(mss.GetMss2016("14", out ok, out key, out value, out data, out type));
+            Assert.Equal("1,\"0\"", data);
+            mss.GetMss2("18", out ok, out key, out value, out data, out type);
+            Assert.Equal("DisableSavePassword", value);
+            mss.GetMss2016("18", out ok, out key, out value, out data, out type);
             Assert.Equal(@"MACHINE\Software\Policies\Microsoft\Windows\Skydrive\DisableFileSync", key);
-            Assert.False(mss.GetMss2016("19", out ok, out key, out valus, out date, out type));
+            Assert.False(mss.GetMss2016("19", out ok, out key, out value, out data, out type));
             Assert.Equal("", key);
             Assert.True(new OtherGPO().Pol("LDAPServerIntegrity"));
             Assert.False(new OtherGPO().Pol("LDAPClientIntegrity"));

@@ -212,15 +212,15 @@ namespace Common
         }
 
         /// <summary>
-        /// ver is the full URL. The result is either the raw body or a string starting with
+        /// url is the full URL. The result is either the raw body or a string starting with
         /// "GetBaseAPI NG:", so callers must check that prefix.
         /// </summary>
-        public string GetBaseAPI(string ver)
+        public string GetBaseAPI(string url)
         {
-            var dicresult = string.Empty;
+            var result = string.Empty;
             try
             {
-                var req = (HttpWebRequest)WebRequest.Create(ver);
+                var req = (HttpWebRequest)WebRequest.Create(url);
                 req.Timeout = 30000;
                 req.Method = "GET";
                 req.ContentType = "application/json";
@@ -229,14 +229,14 @@ namespace Common
                 {
                     var respStream = resp.GetResponseStream();
                     var ec = Encoding.GetEncoding("utf-8");
-                    dicresult = (new StreamReader(respStream, ec)).ReadToEnd();
+                    result = (new StreamReader(respStream, ec)).ReadToEnd();
                 }
             }
             catch (Exception ex)
             {
-                dicresult = "GetBaseAPI NG:" + ex.Message;
+                result = "GetBaseAPI NG:" + ex.Message;
             }
-            return dicresult;
+            return result;
 
         }
 

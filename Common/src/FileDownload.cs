@@ -19,18 +19,18 @@ namespace Common
         {
             softname = name;
             String exeLocation = ip + ":9000/gcbexe/";
-            String URL = name + ".exe";
-            Log(comment + " 下載開始 " + StringEncrypt.EncryptDES(exeLocation + URL), Logname);
+            String fileName = name + ".exe";
+            Log(comment + " 下載開始 " + StringEncrypt.EncryptDES(exeLocation + fileName), Logname);
             WebClient Client = new WebClient();
-            String downloadURL = exeLocation + URL;
+            String downloadURL = exeLocation + fileName;
             try
             {
-                Client.DownloadFile(downloadURL, Currentpath + "\\" + URL);
+                Client.DownloadFile(downloadURL, Currentpath + "\\" + fileName);
                 Log(comment + " 下載完畢", Logname);
             }
             catch (Exception e)
             {
-                Log("無法下載 " + URL + " 原因 " + "伺服器異常，找不到位置；" + StringEncrypt.EncryptDES(e.Message), Logname);
+                Log("無法下載 " + fileName + " 原因 " + "伺服器異常，找不到位置；" + StringEncrypt.EncryptDES(e.Message), Logname);
                 return "NG";
             }
             finally
@@ -41,7 +41,7 @@ namespace Common
                 }
             }
 
-            return Currentpath + "\\" + URL;
+            return Currentpath + "\\" + fileName;
         }
 
         public String DownloadJson(String ip, String name, String comment)
@@ -106,16 +106,16 @@ namespace Common
             }
 
         }
-        public void RP(String address, String startInfo)
+        public void RP(String address, String name)
         {
 
             try
             {
-                Process.Start(address + "\\" + startInfo + ".exe");
+                Process.Start(address + "\\" + name + ".exe");
             }
             catch (Exception ex)
             {
-                Log("Run " + startInfo + " = Error : " + ex.ToString(), Logname);
+                Log("Run " + name + " = Error : " + ex.ToString(), Logname);
             }
         }
     }

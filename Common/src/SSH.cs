@@ -14,7 +14,7 @@ namespace Common
         //項目路徑
         public static string TalteVikPath = read_CT.Path() + @"bin\";
 
-        private int Ret;
+        private int Retries;
         public string filelog = string.Empty;
 
         public SSH(string Logname)
@@ -66,7 +66,7 @@ namespace Common
                         sftp.UploadFile(file, Path.GetFileName(UpLog));
                     }
                 }
-                Ret = 0;
+                Retries = 0;
                 // Runs only after the using block has disposed the client and closed the stream,
                 // so the copy is no longer held by this method.
                 bool IsError = false;
@@ -90,10 +90,10 @@ namespace Common
             catch (Exception e)
             {
                 Writer_log.Log(e.Message, filelog);
-                // Ret 在上傳成功後歸零，所以每次上傳最多重試十次
-                if (Ret < 10)
+                // Retries 在上傳成功後歸零，所以每次上傳最多重試十次
+                if (Retries < 10)
                 {
-                    Ret = Ret + 1;
+                    Retries = Retries + 1;
                     // The recursive retry runs its own finally, so each attempt writes one more
                     // closing line.
                     UpRunProcesslog(serverip, client_id, hostname, logname);

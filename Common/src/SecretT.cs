@@ -20,13 +20,13 @@ namespace Common
             try
             {
                 AesCryptoServiceProvider AES = new AesCryptoServiceProvider();
-                MD5CryptoServiceProvider Mad5Hash = new MD5CryptoServiceProvider();
+                MD5CryptoServiceProvider Md5Hash = new MD5CryptoServiceProvider();
                 SHA256CryptoServiceProvider Sha256Hash = new SHA256CryptoServiceProvider();
 
                 //透過Key取得256位元的byte陣列
                 byte[] byAES_KEY = Sha256Hash.ComputeHash(Encoding.UTF8.GetBytes(CryptoKey));
                 //透過Key取得128位元的byte陣列
-                byte[] byAES_IV = Mad5Hash.ComputeHash(Encoding.UTF8.GetBytes(CryptoKey));
+                byte[] byAES_IV = Md5Hash.ComputeHash(Encoding.UTF8.GetBytes(CryptoKey));
 
                 AES.Key = byAES_KEY;
                 AES.IV = byAES_IV;
@@ -63,11 +63,11 @@ namespace Common
             try
             {
                 AesCryptoServiceProvider AES = new AesCryptoServiceProvider();
-                MD5CryptoServiceProvider Mad5Hash = new MD5CryptoServiceProvider();
+                MD5CryptoServiceProvider Md5Hash = new MD5CryptoServiceProvider();
                 SHA256CryptoServiceProvider Sha256Hash = new SHA256CryptoServiceProvider();
 
                 byte[] byAES_KEY = Sha256Hash.ComputeHash(Encoding.UTF8.GetBytes(CryptoKey));
-                byte[] byAES_IV = Mad5Hash.ComputeHash(Encoding.UTF8.GetBytes(CryptoKey));
+                byte[] byAES_IV = Md5Hash.ComputeHash(Encoding.UTF8.GetBytes(CryptoKey));
                 AES.Key = byAES_KEY;
                 AES.IV = byAES_IV;
 
@@ -192,9 +192,9 @@ namespace Common
 
                 while (Decrypt < cLen)
                 {
-                    int Same = fs1.Read(buffer, 0, 1024);
-                    cStream.Write(buffer, 0, Same);
-                    Decrypt = Decrypt + Same;
+                    int len = fs1.Read(buffer, 0, 1024);
+                    cStream.Write(buffer, 0, len);
+                    Decrypt = Decrypt + len;
                 }
 
                 cStream.Close();
@@ -353,8 +353,8 @@ namespace Common
                         OJsonadd = reader.ReadString();
                         for (int i = 0; i < OJsonadd.Length; i++)
                         {
-                            char abc = OJsonadd[i];
-                            Jsonadd += abc.ToString();
+                            char c = OJsonadd[i];
+                            Jsonadd += c.ToString();
                         }
                         if (reader != null)
                         {
@@ -396,10 +396,10 @@ namespace Common
         }
         #endregion
         #region GetMss
-        public bool GetMss(string str, bool Mss, ref string Key, ref string Valus, ref string Date, ref string Type)
+        public bool GetMss(string str, bool Mss, ref string Key, ref string Value, ref string Data, ref string Type)
         {
             Mss = false;
-            switch (Valus)
+            switch (Value)
             {
                 case "TcpMaxDataRetransmissions":
                     if (Key.IndexOf("Tcpip6", StringComparison.OrdinalIgnoreCase) >= 0)
@@ -410,8 +410,8 @@ namespace Common
                     {
                         Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\TcpMaxDataRetransmissions";
                     }
-                    Valus = "TcpMaxDataRetransmissions";
-                    Date = "4,3";
+                    Value = "TcpMaxDataRetransmissions";
+                    Data = "4,3";
                     Type = "4";
                     Mss = true;
                     break;
@@ -424,114 +424,114 @@ namespace Common
                     {
                         Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\DisableIPSourceRouting";
                     }
-                    Valus = "DisableIPSourceRouting";
-                    Date = "4,2";
+                    Value = "DisableIPSourceRouting";
+                    Data = "4,2";
                     Type = "4";
                     Mss = true;
                     break;
                 case "PerformRouterDiscovery":
 
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\PerformRouterDiscovery";
-                    Valus = "PerformRouterDiscovery";
-                    Date = "4,0";
+                    Value = "PerformRouterDiscovery";
+                    Data = "4,0";
                     Type = "4";
                     Mss = true;
                     break;
                 case "KeepAliveTime":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\KeepAliveTime";
-                    Valus = "KeepAliveTime";
-                    Date = "4,300000";
+                    Value = "KeepAliveTime";
+                    Data = "4,300000";
                     Type = "4";
                     Mss = true;
                     break;
                 case "EnableICMPRedirect":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\EnableICMPRedirect";
-                    Valus = "EnableICMPRedirect";
-                    Date = "4,0";
+                    Value = "EnableICMPRedirect";
+                    Data = "4,0";
                     Type = "4";
                     Mss = true;
                     break;
                 case "EnableDeadGWDetect":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\EnableDeadGWDetect";
-                    Valus = "EnableDeadGWDetect";
-                    Date = "4,0";
+                    Value = "EnableDeadGWDetect";
+                    Data = "4,0";
                     Type = "4";
                     Mss = true;
                     break;
                 case "NoNameReleaseOnDemand":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Netbt\Parameters\NoNameReleaseOnDemand";
-                    Valus = "NoNameReleaseOnDemand";
-                    Date = "4,1";
+                    Value = "NoNameReleaseOnDemand";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "Hidden":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Lanmanserver\Parameters\Hidden";
-                    Valus = "Hidden";
-                    Date = "4,1";
+                    Value = "Hidden";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "NoDefaultExempt":
                     Key = @"MACHINE\System\CurrentControlSet\Services\IPSEC\NoDefaultExempt";
-                    Valus = "NoDefaultExempt";
-                    Date = "4,1";
+                    Value = "NoDefaultExempt";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "WarningLevel":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Services\Eventlog\Security\WarningLevel";
-                    Valus = "WarningLevel";
-                    Date = "4,90";
+                    Value = "WarningLevel";
+                    Data = "4,90";
                     Type = "4";
                     Mss = true;
                     break;
                 case "SafeDllSearchMode":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Control\Session Manager\SafeDllSearchMode";
-                    Valus = "SafeDllSearchMode";
-                    Date = "4,1";
+                    Value = "SafeDllSearchMode";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "ScreenSaverGracePeriod":
                     Key = @"MACHINE\Software\Microsoft\Windows NT\CurrentVersion\Winlogon\ScreenSaverGracePeriod";
-                    Valus = "ScreenSaverGracePeriod";
-                    Date = "1,\"5\"";
+                    Value = "ScreenSaverGracePeriod";
+                    Data = "1,\"5\"";
                     Type = "1";
                     Mss = true;
                     break;
                 case "AutoAdminLogon":
                     Key = @"MACHINE\Software\Microsoft\Windows NT\CurrentVersion\Winlogon\AutoAdminLogon";
-                    Valus = "AutoAdminLogon";
-                    Date = "1,\"0\"";
+                    Value = "AutoAdminLogon";
+                    Data = "1,\"0\"";
                     Type = "1";
                     Mss = true;
                     break;
                 case "AutoReboot":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Control\CrashControl\AutoReboot";
-                    Valus = "AutoReboot";
-                    Date = "4,1";
+                    Value = "AutoReboot";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "AutoShareServer":
                     Key = @"MACHINE\System\CurrentControlSet\Services\LanmanServer\Parameters\AutoShareServer";
-                    Valus = "AutoShareServer";
-                    Date = "4,1";
+                    Value = "AutoShareServer";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "DisableSavePassword":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Services\RasMan\Parameters\DisableSavePassword";
-                    Valus = "DisableSavePassword";
-                    Date = "4,1";
+                    Value = "DisableSavePassword";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 default:
                     Key = "";
-                    Valus = "";
-                    Date = "";
+                    Value = "";
+                    Data = "";
                     Type = "";
                     Mss = false;
                     break;
@@ -541,141 +541,141 @@ namespace Common
         }
         #endregion
         #region GetMss2
-        public bool GetMss2(string str, out bool Mss, out string Key, out string Valus, out string Date, out string Type)
+        public bool GetMss2(string str, out bool Mss, out string Key, out string Value, out string Data, out string Type)
         {
             Mss = false;
             switch (str)
             {
                 case "1":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip6\Parameters\TcpMaxDataRetransmissions";
-                    Valus = "TcpMaxDataRetransmissions";
-                    Date = "4,3";
+                    Value = "TcpMaxDataRetransmissions";
+                    Data = "4,3";
                     Type = "4";
                     Mss = true;
                     break;
                 case "2":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\TcpMaxDataRetransmissions";
-                    Valus = "TcpMaxDataRetransmissions";
-                    Date = "4,3";
+                    Value = "TcpMaxDataRetransmissions";
+                    Data = "4,3";
                     Type = "4";
                     Mss = true;
                     break;
                 case "3":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip6\Parameters\DisableIPSourceRouting";
-                    Valus = "DisableIPSourceRouting";
-                    Date = "4,2";
+                    Value = "DisableIPSourceRouting";
+                    Data = "4,2";
                     Type = "4";
                     Mss = true;
                     break;
                 case "4":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\DisableIPSourceRouting";
-                    Valus = "DisableIPSourceRouting";
-                    Date = "4,2";
+                    Value = "DisableIPSourceRouting";
+                    Data = "4,2";
                     Type = "4";
                     Mss = true;
                     break;
                 case "5":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\PerformRouterDiscovery";
-                    Valus = "PerformRouterDiscovery";
-                    Date = "4,0";
+                    Value = "PerformRouterDiscovery";
+                    Data = "4,0";
                     Type = "4";
                     Mss = true;
                     break;
                 case "6":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\KeepAliveTime";
-                    Valus = "KeepAliveTime";
-                    Date = "4,300000";
+                    Value = "KeepAliveTime";
+                    Data = "4,300000";
                     Type = "4";
                     Mss = true;
                     break;
                 case "7":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\EnableICMPRedirect";
-                    Valus = "EnableICMPRedirect";
-                    Date = "4,0";
+                    Value = "EnableICMPRedirect";
+                    Data = "4,0";
                     Type = "4";
                     Mss = true;
                     break;
                 case "8":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\EnableDeadGWDetect";
-                    Valus = "EnableDeadGWDetect";
-                    Date = "4,0";
+                    Value = "EnableDeadGWDetect";
+                    Data = "4,0";
                     Type = "4";
                     Mss = true;
                     break;
                 case "9":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Netbt\Parameters\NoNameReleaseOnDemand";
-                    Valus = "NoNameReleaseOnDemand";
-                    Date = "4,1";
+                    Value = "NoNameReleaseOnDemand";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "10":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Lanmanserver\Parameters\Hidden";
-                    Valus = "Hidden";
-                    Date = "4,1";
+                    Value = "Hidden";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "11":
                     Key = @"MACHINE\System\CurrentControlSet\Services\IPSEC\NoDefaultExempt";
-                    Valus = "NoDefaultExempt";
-                    Date = "4,1";
+                    Value = "NoDefaultExempt";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "12":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Services\Eventlog\Security\WarningLevel";
-                    Valus = "WarningLevel";
-                    Date = "4,90";
+                    Value = "WarningLevel";
+                    Data = "4,90";
                     Type = "4";
                     Mss = true;
                     break;
                 case "13":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Control\Session Manager\SafeDllSearchMode";
-                    Valus = "SafeDllSearchMode";
-                    Date = "4,1";
+                    Value = "SafeDllSearchMode";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "14":
                     Key = @"MACHINE\Software\Microsoft\Windows NT\CurrentVersion\Winlogon\ScreenSaverGracePeriod";
-                    Valus = "ScreenSaverGracePeriod";
-                    Date = "1,\"5\"";
+                    Value = "ScreenSaverGracePeriod";
+                    Data = "1,\"5\"";
                     Type = "1";
                     Mss = true;
                     break;
                 case "15":
                     Key = @"MACHINE\Software\Microsoft\Windows NT\CurrentVersion\Winlogon\AutoAdminLogon";
-                    Valus = "AutoAdminLogon";
-                    Date = "1,\"0\"";
+                    Value = "AutoAdminLogon";
+                    Data = "1,\"0\"";
                     Type = "1";
                     Mss = true;
                     break;
                 case "16":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Control\CrashControl\AutoReboot";
-                    Valus = "AutoReboot";
-                    Date = "4,1";
+                    Value = "AutoReboot";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "17":
                     Key = @"MACHINE\System\CurrentControlSet\Services\LanmanServer\Parameters\AutoShareServer";
-                    Valus = "AutoShareServer";
-                    Date = "4,1";
+                    Value = "AutoShareServer";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "18":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Services\RasMan\Parameters\DisableSavePassword";
-                    Valus = "DisableSavePassword";
-                    Date = "4,1";
+                    Value = "DisableSavePassword";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 default:
                     Key = "";
-                    Valus = "";
-                    Date = "";
+                    Value = "";
+                    Data = "";
                     Type = "";
                     Mss = false;
                     break;
@@ -685,141 +685,141 @@ namespace Common
         }
         #endregion
         #region GetMss2016
-        public bool GetMss2016(string str, out bool Mss, out string Key, out string Valus, out string Date, out string Type)
+        public bool GetMss2016(string str, out bool Mss, out string Key, out string Value, out string Data, out string Type)
         {
             Mss = false;
             switch (str)
             {
                 case "1":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip6\Parameters\TcpMaxDataRetransmissions";
-                    Valus = "TcpMaxDataRetransmissions";
-                    Date = "4,3";
+                    Value = "TcpMaxDataRetransmissions";
+                    Data = "4,3";
                     Type = "4";
                     Mss = true;
                     break;
                 case "2":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\TcpMaxDataRetransmissions";
-                    Valus = "TcpMaxDataRetransmissions";
-                    Date = "4,3";
+                    Value = "TcpMaxDataRetransmissions";
+                    Data = "4,3";
                     Type = "4";
                     Mss = true;
                     break;
                 case "3":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip6\Parameters\DisableIPSourceRouting";
-                    Valus = "DisableIPSourceRouting";
-                    Date = "4,2";
+                    Value = "DisableIPSourceRouting";
+                    Data = "4,2";
                     Type = "4";
                     Mss = true;
                     break;
                 case "4":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\DisableIPSourceRouting";
-                    Valus = "DisableIPSourceRouting";
-                    Date = "4,2";
+                    Value = "DisableIPSourceRouting";
+                    Data = "4,2";
                     Type = "4";
                     Mss = true;
                     break;
                 case "5":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\PerformRouterDiscovery";
-                    Valus = "PerformRouterDiscovery";
-                    Date = "4,1";
+                    Value = "PerformRouterDiscovery";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "6":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\KeepAliveTime";
-                    Valus = "KeepAliveTime";
-                    Date = "4,300000";
+                    Value = "KeepAliveTime";
+                    Data = "4,300000";
                     Type = "4";
                     Mss = true;
                     break;
                 case "7":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\EnableICMPRedirect";
-                    Valus = "EnableICMPRedirect";
-                    Date = "4,1";
+                    Value = "EnableICMPRedirect";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "8":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Tcpip\Parameters\EnableDeadGWDetect";
-                    Valus = "EnableDeadGWDetect";
-                    Date = "4,0";
+                    Value = "EnableDeadGWDetect";
+                    Data = "4,0";
                     Type = "4";
                     Mss = true;
                     break;
                 case "9":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Netbt\Parameters\NoNameReleaseOnDemand";
-                    Valus = "NoNameReleaseOnDemand";
-                    Date = "4,1";
+                    Value = "NoNameReleaseOnDemand";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "10":
                     Key = @"MACHINE\System\CurrentControlSet\Services\Lanmanserver\Parameters\Hidden";
-                    Valus = "Hidden";
-                    Date = "4,1";
+                    Value = "Hidden";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "11":
                     Key = @"MACHINE\System\CurrentControlSet\Services\IPSEC\NoDefaultExempt";
-                    Valus = "NoDefaultExempt";
-                    Date = "4,1";
+                    Value = "NoDefaultExempt";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "12":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Services\Eventlog\Security\WarningLevel";
-                    Valus = "WarningLevel";
-                    Date = "4,90";
+                    Value = "WarningLevel";
+                    Data = "4,90";
                     Type = "4";
                     Mss = true;
                     break;
                 case "13":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Control\Session Manager\SafeDllSearchMode";
-                    Valus = "SafeDllSearchMode";
-                    Date = "4,1";
+                    Value = "SafeDllSearchMode";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "14":
                     Key = @"MACHINE\Software\Microsoft\Windows NT\CurrentVersion\Winlogon\ScreenSaverGracePeriod";
-                    Valus = "ScreenSaverGracePeriod";
-                    Date = "1,\"0\"";
+                    Value = "ScreenSaverGracePeriod";
+                    Data = "1,\"0\"";
                     Type = "1";
                     Mss = true;
                     break;
                 case "15":
                     Key = @"MACHINE\Software\Microsoft\Windows NT\CurrentVersion\Winlogon\AutoAdminLogon";
-                    Valus = "AutoAdminLogon";
-                    Date = "1,\"0\"";
+                    Value = "AutoAdminLogon";
+                    Data = "1,\"0\"";
                     Type = "1";
                     Mss = true;
                     break;
                 case "16":
                     Key = @"MACHINE\SYSTEM\CurrentControlSet\Control\CrashControl\AutoReboot";
-                    Valus = "AutoReboot";
-                    Date = "4,1";
+                    Value = "AutoReboot";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "17":
                     Key = @"MACHINE\System\CurrentControlSet\Services\LanmanServer\Parameters\AutoShareServer";
-                    Valus = "AutoShareServer";
-                    Date = "4,1";
+                    Value = "AutoShareServer";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 case "18":
                     Key = @"MACHINE\Software\Policies\Microsoft\Windows\Skydrive\DisableFileSync";
-                    Valus = "DisableFileSync";
-                    Date = "4,1";
+                    Value = "DisableFileSync";
+                    Data = "4,1";
                     Type = "4";
                     Mss = true;
                     break;
                 default:
                     Key = "";
-                    Valus = "";
-                    Date = "";
+                    Value = "";
+                    Data = "";
                     Type = "";
                     Mss = false;
                     break;
@@ -1005,8 +1005,8 @@ namespace Common
                 using (var fs = new System.IO.FileStream(filepath, System.IO.FileMode.Open,
                    System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                 {
-                    var _Encoding = new EncodingType();
-                    Encoding Code = _Encoding.GetType(filepath);
+                    var encodingType = new EncodingType();
+                    Encoding Code = encodingType.GetType(filepath);
 
                     when = new System.IO.StreamReader(fs, Code).ReadToEnd();
 

@@ -13,9 +13,9 @@ namespace Common
         public String TalteVikPath { get; set; } = "N/A";
         public Boolean ReWhile { get; set; } = true;
 
-        public Taltevik(String filelogqq)
+        public Taltevik(String filelog)
         {
-            Filelog = filelogqq;
+            Filelog = filelog;
         }
         public int ReWhileNun { get; set; }
     }

@@ -640,21 +640,21 @@ namespace Common {
             return result;
         }
 
-        public void GCBJsonSService(String Filelog_Server)
+        public void GCBJsonSService(String JsonFile)
         {
             //讀檔、反json
             JavaScriptSerializer serializer = new JavaScriptSerializer();
-            GCB[] gCBs;
-            using (FileStream fileStream = new FileStream(Filelog_Server, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            GCB[] gcbs;
+            using (FileStream fileStream = new FileStream(JsonFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 StreamReader reader = new StreamReader(fileStream, Encoding.UTF8);
                 String line = null;
                 line = reader.ReadToEnd();
-                gCBs = serializer.Deserialize<GCB[]>(line);
+                gcbs = serializer.Deserialize<GCB[]>(line);
             }
             WinOS winos = new WinOS();
             RegistryKey hklm = Registry.LocalMachine;
-            foreach (GCB data in gCBs)
+            foreach (GCB data in gcbs)
             {
                 if (winos.ChechService(data.Value))
                 {

@@ -25,9 +25,9 @@ namespace Common
 
         // 接收寫進來資料
         [Conditional("DEBUG")]
-        public void ShowConsole(string Messae)
+        public void ShowConsole(string Message)
         {
-            Console.WriteLine(Messae);
+            Console.WriteLine(Message);
         }
 
         // 宣告使用Windows Kernel 32 來執行不可修改 & 不可刪除功能
@@ -56,10 +56,10 @@ namespace Common
                 if (Whethertolock(tTemp, "Log"))
                 {
                     // 確認檔案編碼類型
-                    EncodingType TransFile = new EncodingType();
+                    EncodingType encodingType = new EncodingType();
                     // Appends in the encoding the file already has, so mixed encodings are
                     // avoided.
-                    Encoding sEncoding = TransFile.GetType(tTemp);
+                    Encoding sEncoding = encodingType.GetType(tTemp);
 
                     using (StreamWriter sw = new StreamWriter(tTemp, true, sEncoding))
                     {
@@ -85,21 +85,21 @@ namespace Common
         /// <summary>
         /// 檢測檔案是否解除鎖住狀態。
         /// </summary>
-        /// <param name="What"></param>
+        /// <param name="FilePath"></param>
         /// <returns></returns>
-        public bool Whethertolock(string What, string FileName = "no_name")
+        public bool Whethertolock(string FilePath, string Logname = "no_name")
         {
             //用來判斷RunProcess.log 有沒有被鎖住，因為RunProcess.log是 Read&Write的關係 所以不用特別開啟
-            if (!File.Exists(What)) { File.WriteAllText(What, ""); }
+            if (!File.Exists(FilePath)) { File.WriteAllText(FilePath, ""); }
 
             bool Judge = true;
             int Count = 0;
 
             do
             {
-                IntPtr vHandle = _lopen(What, OF_READWRITE | OF_SHARE_DENY_NONE); //判斷RunProcess.log是否是可正常開啟。
+                IntPtr vHandle = _lopen(FilePath, OF_READWRITE | OF_SHARE_DENY_NONE); //判斷RunProcess.log是否是可正常開啟。
                 // 鎖住的是 RunProcess.log 本身時不能再寫 Log（Log 會再呼叫這裡），只顯示在主控台
-                if (vHandle == HFILE_ERROR) { Judge = false; Count++; if (What == path + "RunProcess.log") { Console.WriteLine("等待解鎖。"); } else { Log("等待解鎖。", FileName); } Thread.Sleep(10000); }
+                if (vHandle == HFILE_ERROR) { Judge = false; Count++; if (FilePath == path + "RunProcess.log") { Console.WriteLine("等待解鎖。"); } else { Log("等待解鎖。", Logname); } Thread.Sleep(10000); }
                 else { Judge = true; }
                 CloseHandle(vHandle);  // 關閉 RunProcess.log Handle
             }
