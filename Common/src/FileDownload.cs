@@ -10,14 +10,12 @@ namespace Common
         private readonly String Currentpath = Environment.CurrentDirectory;
 
         private readonly String Logname;
-        private String softname;
         public FileDownload(String Logname)
         {
             this.Logname = Logname;
         }
         public String Download(String ip, String name, String comment)
         {
-            softname = name;
             String exeLocation = ip + ":9000/gcbexe/";
             String fileName = name + ".exe";
             Log(comment + " 下載開始 " + StringEncrypt.EncryptDES(exeLocation + fileName), Logname);
@@ -46,13 +44,11 @@ namespace Common
 
         public String DownloadJson(String ip, String name, String comment)
         {
-            softname = name;
             String exeLocation = ip + ":9000/gcbexe/";
-            String URL = name;
             WebClient Client = new WebClient();
-            String downloadURL = exeLocation + URL;
+            String downloadURL = exeLocation + name;
             Log(comment + " 下載開始" + "; " + StringEncrypt.EncryptDES(downloadURL), Logname);
-            String filePath = Currentpath + "\\" + URL;
+            String filePath = Currentpath + "\\" + name;
             try
             {
                 Client.DownloadFile(downloadURL, filePath);

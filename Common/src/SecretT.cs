@@ -110,9 +110,8 @@ namespace Common
 
             try
             {
-                byte[] key = new byte[0];
                 string TxtPath = path + "\\" + name + "." + Extension;
-                key = new byte[] { (byte)StrPwd[0], (byte)StrPwd[1], (byte)StrPwd[2], (byte)StrPwd[3], (byte)StrPwd[4], (byte)StrPwd[5], (byte)StrPwd[0], (byte)StrPwd[1] };
+                byte[] key = new byte[] { (byte)StrPwd[0], (byte)StrPwd[1], (byte)StrPwd[2], (byte)StrPwd[3], (byte)StrPwd[4], (byte)StrPwd[5], (byte)StrPwd[0], (byte)StrPwd[1] };
 
 
                 // 開啟要加密的檔案與服務
@@ -172,9 +171,7 @@ namespace Common
             string copy = path + "\\GOGO_GPO.R";
             try
             {
-                byte[] key = new byte[0];
-
-                key = new byte[] { (byte)StrPwd[0], (byte)StrPwd[1], (byte)StrPwd[2], (byte)StrPwd[3], (byte)StrPwd[4], (byte)StrPwd[5], (byte)StrPwd[0], (byte)StrPwd[1] };
+                byte[] key = new byte[] { (byte)StrPwd[0], (byte)StrPwd[1], (byte)StrPwd[2], (byte)StrPwd[3], (byte)StrPwd[4], (byte)StrPwd[5], (byte)StrPwd[0], (byte)StrPwd[1] };
 
                 fs1 = new FileStream(copy, FileMode.Open, FileAccess.Read);
                 string fileName = copy.Substring(0, copy.Length - 2) + "." + Extension;

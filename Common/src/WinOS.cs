@@ -648,15 +648,12 @@ namespace Common {
             using (FileStream fileStream = new FileStream(JsonFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 StreamReader reader = new StreamReader(fileStream, Encoding.UTF8);
-                String line = null;
-                line = reader.ReadToEnd();
-                gcbs = serializer.Deserialize<GCB[]>(line);
+                gcbs = serializer.Deserialize<GCB[]>(reader.ReadToEnd());
             }
-            WinOS winos = new WinOS();
             RegistryKey hklm = Registry.LocalMachine;
             foreach (GCB data in gcbs)
             {
-                if (winos.ChechService(data.Value))
+                if (ChechService(data.Value))
                 {
                     RegistryKey key = null;
                     try

@@ -64,8 +64,7 @@ namespace Common
                     using (StreamWriter sw = new StreamWriter(tTemp, true, sEncoding))
                     {
                         //取出系統現在時間
-                        DateTime t = DateTime.Now;
-                        string tNow = t.ToString();
+                        string tNow = DateTime.Now.ToString();
                         try
                         {
                             sw.WriteLine(tNow + " 【" + name + "】 " + str);
@@ -121,8 +120,7 @@ namespace Common
                     // Rotates above 50,000 KB, about 49 MB.
                     if ((fi.Length / 1024) > 50000)
                     {
-                        DateTime t = DateTime.Now;
-                        string tNow = t.ToString("yyyy-MM-dd");
+                        string tNow = DateTime.Now.ToString("yyyy-MM-dd");
                         // The name has only the date, so a second rotation on the same day finds
                         // the target present and fails into the catch.
                         fi.MoveTo(path + "RunProcess - " + tNow + ".log");
@@ -158,8 +156,7 @@ namespace Common
                 {
                     if ((fi.Length / 1024) > 50000)
                     {
-                        DateTime t = DateTime.Now;
-                        string tNow = t.ToString("yyyy-MM-dd");
+                        string tNow = DateTime.Now.ToString("yyyy-MM-dd");
                         // Copy with overwrite off, so a second rotation on the same day throws and
                         // keeps the original.
                         fi.CopyTo(path + name + " - " + tNow + ".log", false);
