@@ -56,8 +56,8 @@ namespace Authentication
                     Environment.Exit(0);
                 }
 
-                bool isEx = RegisterAPI_check("selectandcheck", ClientID);
-                if (isEx)
+                bool authenticated = RegisterAPI_check("selectandcheck", ClientID);
+                if (authenticated)
                 {
                     Environment.Exit(0);
                 }
@@ -70,12 +70,12 @@ namespace Authentication
 
         public static bool RegisterAPI_check(string group, string ClientID)
         {
-            string nodes = string.Empty;
+            string response = string.Empty;
             try
             {
                 WebClient wc = new WebClient();
-                nodes = wc.DownloadString(IP + ":8080/site/api/t/Authentication.php?group=" + group + "&client_id=" + ClientID);
-                if (nodes == "OK")
+                response = wc.DownloadString(IP + ":8080/site/api/t/Authentication.php?group=" + group + "&client_id=" + ClientID);
+                if (response == "OK")
                 {
                 }
                 else
@@ -94,29 +94,26 @@ namespace Authentication
         {
             string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\WOW6432Node\Microsoft\TalteVikUuid";//64位
 
-            string val = (Registry.GetValue(key, "ClientID", "-1") ?? "-1").ToString();//讀取ClientID，若無則預設為-1
-            return val;
+            return (Registry.GetValue(key, "ClientID", "-1") ?? "-1").ToString();//讀取ClientID，若無則預設為-1
         }
 
         public static string ClientID_x32()
         {
             string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\TalteVikUuid";//32位
 
-            string val = (Registry.GetValue(key, "ClientID", "-1") ?? "-1").ToString();//讀取ClientID，若無則預設為-1
-            return val;
+            return (Registry.GetValue(key, "ClientID", "-1") ?? "-1").ToString();//讀取ClientID，若無則預設為-1
         }
 
-        public static string GetIP(string WPath1)
+        public static string GetIP(string installPath)
         {
-            return Readtxt(WPath1 + @"bin\Agentcfg.ct");
+            return Readtxt(installPath + @"bin\Agentcfg.ct");
         }
 
         public static string WPath()
         {
             string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\TalteVik_Desktop_is1";
 
-            string val = (Registry.GetValue(key, "InstallLocation", "-1") ?? "-1").ToString();//讀取InstallLocation，若無則預設為-1
-            return val;
+            return (Registry.GetValue(key, "InstallLocation", "-1") ?? "-1").ToString();//讀取InstallLocation，若無則預設為-1
         }
 
         private static string Readtxt(string filepath)
